@@ -35,6 +35,7 @@ public static class BootScene
         var fade = Add<Fading>("Fade");
         fade.fadeOutTexture = Resources.Load<Texture2D>("black");
         fade.fadeSpeed = 0.8f;
+        fade.gameObject.AddComponent<dontdestroyonload>();
 
         Add<banner>("Banner");
         Add<admobcontroller>("AdMob");
@@ -90,9 +91,12 @@ public static class MenuScene
         press.menuPanel = mainPanel;
         press.chooseCountryOnLeaguePanel = Panel("ChooseCountry", canvas, 2, mainPanel);
         press.leaguePanel = Panel("League", canvas, 2, mainPanel);
+        // The country panel's last button: the table is filled and slides in.
+        Button("SortLeague", press.chooseCountryOnLeaguePanel.transform, () => { menu.SortLeague(); press.chooseCountryOnLeaguePanel.GetComponent<movingpanel>().MoveToRight(); press.leaguePanel.GetComponent<movingpanel>().MoveToCenter(); });
         GameObject tournament = Panel("Tournament", canvas, 2, mainPanel);
         GameObject store = Panel("Store", canvas, 2, mainPanel);
         store.AddComponent<racketcontroller>();
+        store.AddComponent<CompleteProject.Purchaser>();
         menu.tournamentPanel = tournament;
         menu.mainMenuPanel = mainPanel;
 
@@ -126,8 +130,11 @@ public static class MenuScene
         menu.p2LeagueImage = Image("P2Flag", opponent.transform);
         menu.p2LeagueName = Text("P2Name", opponent.transform);
         menu.vsTxt = Text("Vs", league, "VS").gameObject;
-        menu.playButton = Button("Play", league, () => { }).gameObject;
-        menu.replayLeagueButton = Inactive(Button("Replay", league, press.ReLeaguePress).gameObject);
+        menu.playButton = Button("Play", league, () => { press.EnterALeagueMatch(); press.LoadScene(2); }).gameObject;
+        menu.replayLeagueButton = Inactive(Button("ReLeaguePress", league, () => { press.ReLeaguePress(); press.LoadScene(1); }).gameObject);
+        menu.im3 = Image("im3", league).gameObject;
+        menu.im4 = Inactive(Image("im4", league).gameObject);
+        menu.im5 = Inactive(Image("im5", league).gameObject);
         menu.rankLeagueTxt = Inactive(Text("Rank", league).gameObject).GetComponent<Text>();
         menu.restorePurchasePanel = Inactive(UI("RestorePurchase", canvas.transform));
         Button("Close", menu.restorePurchasePanel.transform, () => menu.restorePurchasePanel.SetActive(false));

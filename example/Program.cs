@@ -35,6 +35,7 @@ public static class Host
         Engine.RegisterScene(0, BootScene.Build);
         Engine.RegisterScene(1, MenuScene.Build);
         Engine.RegisterScene(2, MatchScene.Build);
+        Engine.RegisterScene(3, BracketScene.Build);
         Engine.RegisterScene(4, LobbyScene.Build);
         Engine.RegisterScene(5, Application.Quit);
         Engine.BeforeFrame += () => Input.SetTouch(finger);

@@ -72,10 +72,10 @@ public static class Scene
             Type t = f.FieldType;
             object value = null;
             if (t == typeof(GameObject)) value = Inactive(UI(f.Name, parent));
-            else if (t == typeof(Transform)) value = Obj(f.Name, parent).transform;
+            else if (t == typeof(Transform)) value = Obj(f.Name).transform;
             else if (t == typeof(Sprite)) value = Sprite(f.Name);
             else if (t == typeof(AudioClip)) value = Clip(f.Name);
-            else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract) value = UI(f.Name, parent).AddComponent(t);
+            else if (typeof(Component).IsAssignableFrom(t) && t.Assembly == typeof(Component).Assembly) value = UI(f.Name, parent).AddComponent(t);
             if (value != null) f.SetValue(script, value);
         }
         return script;

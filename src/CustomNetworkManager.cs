@@ -19,8 +19,10 @@ public class CustomNetworkManager : NetworkManager
     {
         if (MultiplayerManager.instance == null || MultiplayerManager.instance.selfQuit)
             return;
+        // Only a match that both accepted and that nobody has won yet is paid for.
         SceneControllerOffline scene = SceneControllerOffline.instance;
-        if (scene != null && GameManager.instance.online && !GameManager.instance.mark && !scene.AnyoneWin())
+        Datas datas = Datas.instance;
+        if (scene != null && datas != null && datas.matchreadyserver && datas.matchreadyclient && !GameManager.instance.mark && !scene.AnyoneWin())
             scene.WinOnline();
     }
 }

@@ -279,7 +279,7 @@ public class SceneControllerOffline : MonoBehaviour
 	}
 	public void Throw()
 	{
-
+		ball = Instantiate(GameManager.instance.ball, herHandThrow.position, Quaternion.identity);
 		Destroy(ball, 4f);
 		StartCoroutine(ThrowCo());
 	}
@@ -3581,8 +3581,8 @@ public class SceneControllerOffline : MonoBehaviour
 			case 7:
 				UpScoreLeagueMatch(1, 6);
 				UpScoreLeagueMatch(5, 7);
-				UpScoreLeagueMatch(3, 8);
-				UpScoreLeagueMatch(2, 4);
+				UpScoreLeagueMatch(3, 4);
+				UpScoreLeagueMatch(2, 8);
 				break;
 		}
 		GameManager.instance.leagueRound++;
@@ -3689,7 +3689,7 @@ public class SceneControllerOffline : MonoBehaviour
 	/// </summary>
 	IEnumerator UpScoreCo()
 	{
-		imageScoreUp.GetComponent<RectTransform>().localPosition = new Vector3(imageScoreUp.GetComponent<RectTransform>().rect.width * (GameManager.instance.score - GameManager.instance.scorePerLevels[GameManager.instance.profileLevel]) / GameManager.instance.scorePerLevels[GameManager.instance.profileLevel],
+		imageScoreUp.GetComponent<RectTransform>().localPosition = new Vector3(imageScoreUp.GetComponent<RectTransform>().rect.width * (GameManager.instance.score - GameManager.instance.scorePerLevels[GameManager.instance.profileLevel - 1]) / GameManager.instance.scorePerLevels[GameManager.instance.profileLevel - 1],
 		imageScoreUp.GetComponent<RectTransform>().localRotation.y, imageScoreUp.GetComponent<RectTransform>().localRotation.z);
 
 		yield return new WaitForSeconds(0.5f);
@@ -3762,10 +3762,10 @@ public class SceneControllerOffline : MonoBehaviour
 			for (int i = 1; i <= 10; i++)
 			{
 				x0 += delta;
-				if (x0 >= 0)
+				if (x0 >= 0 && GameManager.instance.score + bonus >= GameManager.instance.scorePerLevels[GameManager.instance.profileLevel - 1])
 				{
-					// Crossing zero means a level-up: the bar wraps back by one width, that
-					// level's cap is taken out of the bonus, and the new level is saved.
+					// Crossing zero with enough points left means a level-up: the bar wraps back by
+					// one width, that level's cap is taken out of the bonus, and the new level is saved.
 					x0 = imageScoreUp.GetComponent<RectTransform>().rect.width * -1 + x0;
 					bonus -= GameManager.instance.scorePerLevels[GameManager.instance.profileLevel - 1];
 					GameManager.instance.profileLevel++;

@@ -1,14 +1,13 @@
 using UnityEngine;
 
 /// <summary>
-/// The racket shop in the menu. kind is the shown racket's state: 0 locked, 1 owned, 2 every racket
-/// unlocked by the buy-all purchase (PlayerPrefs "BUYALL").
+/// The racket shop on the menu's Store panel. kind is 2 once the buy-all purchase has unlocked every
+/// racket (PlayerPrefs "BUYALL" 1), else 0: rackets are earned one by one.
 /// </summary>
 public class racketcontroller : MonoBehaviour
 {
 	public static racketcontroller instance = null;
 	public int kind;
-	public int shown;
 
 	void Awake()
 	{
@@ -18,21 +17,15 @@ public class racketcontroller : MonoBehaviour
 
 	public void UpKind()
 	{
-		if (PlayerPrefs.GetInt ("BUYALL") == 1) {
-			kind = 2;
-		} else if (shown <= PlayerPrefs.GetInt ("racket")) {
-			kind = 1;
-		} else {
-			kind = 0;
-		}
+		kind = PlayerPrefs.GetInt ("BUYALL") == 1 ? 2 : 0;
 	}
 
 	/// <summary>
-	/// With every racket unlocked, the shown one is taken into use and the menu's indicator follows.
+	/// With every racket unlocked, the menu's racket indicator is refreshed; the racket in use is kept.
 	/// </summary>
 	public void Check()
 	{
-		PlayerPrefs.SetInt ("racket", shown);
-		mainmenucontroller.instance.MyRacket ();
+		if (kind == 2)
+			mainmenucontroller.instance.MyRacket ();
 	}
 }

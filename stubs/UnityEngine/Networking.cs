@@ -522,7 +522,7 @@ namespace UnityEngine.Networking
         TcpClient tcp;
         Task connecting;
         string target;
-        internal bool local;
+        internal bool local, refused;
 
         internal static NetworkClient ConnectLocal()
         {
@@ -570,7 +570,7 @@ namespace UnityEngine.Networking
             foreach (byte[] m in messages) if (current == this) Handle(m);
             if (!alive && current == this)
             {
-                Debug.Log("Disconnected from the host at " + target);
+                if (!refused) Debug.Log("Disconnected from the host at " + target);
                 Left();
             }
         }
@@ -598,7 +598,8 @@ namespace UnityEngine.Networking
                     NetworkManager.singleton?.OnClientConnect(current.connection);
                     break;
                 case MsgType.Refused:
-                    Debug.Log("The host at " + current.target + " refused to join: it takes no more players.");
+                    Debug.Log("Refused by the host at " + current.target + ": it takes no more players.");
+                    current.refused = true;
                     break;
                 case MsgType.Spawn: Spawn(r); break;
                 case MsgType.Scene:
@@ -705,6 +706,7 @@ namespace UnityEngine.Networking
         void Shutdown()
         {
             client?.Shutdown();
+            NetworkClient.current?.Shutdown();
             client = null;
             NetworkServer.Shutdown();
             isNetworkActive = false;
