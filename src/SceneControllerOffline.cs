@@ -2920,7 +2920,7 @@ public class SceneControllerOffline : MonoBehaviour
 		}
 		else
 		{
-			if (points.Count > 1)
+			if (points2.Count > 1)
 			{
 				if (curve2 || (-arrowPoint.y + rootPoint.y > 5))
 				{
@@ -2928,7 +2928,7 @@ public class SceneControllerOffline : MonoBehaviour
 					target.z = -0.7f;
 					target.y = 0.6f;
 					timeTravel = 0.675f;
-					if (curve1)
+					if (curve2)
 					{
 						target.z = Random.Range(-0.98f, -0.5f);
 					}
@@ -3198,7 +3198,7 @@ public class SceneControllerOffline : MonoBehaviour
 		if (nChange2mu < 0) return false;
 		if (nChange2mu == nChange1mu - 1 || Mathf.Abs(points2[equalT - 1].position.x - points2[nChange1mu].position.x) < 100 || Mathf.Abs(points2[nChange2mu].position.x - points2[nChange1mu].position.x) < 100) return false;
 		if (!Ok2(nChange0x, nChange1mu, nChange2mu)) return false;
-		curve1 = true;
+		curve2 = true;
 		Ray r = camera2.ScreenPointToRay(points2[equalT - 1].position);
 		RaycastHit hit;
 		if (direction == 1)
