@@ -105,6 +105,8 @@ public static class MatchScene
         Text("Notice", sc.noticePanel.transform, "Leaving counts as a loss. Leave?");
         Text("Rate", sc.votePanel.transform, "Enjoying the game? Rate it!");
         Fill(sc, c);
+        // Filled at run time: the ball, the rackets and their online copies.
+        sc.ball = sc.racket = sc.cpu = sc.r1 = sc.r2 = null;
     }
 
     static Camera MakeCamera(string name, Transform origin, Vector3 offset, float yaw)
