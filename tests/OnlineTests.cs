@@ -57,8 +57,12 @@ public class OnlineTests
 
         public void Send(params string[] lines)
         {
-            foreach (string line in lines) process.StandardInput.WriteLine(line);
-            process.StandardInput.Flush();
+            try
+            {
+                foreach (string line in lines) process.StandardInput.WriteLine(line);
+                process.StandardInput.Flush();
+            }
+            catch (IOException) { }  // it has quit
         }
 
         public bool Printed(string text) { lock (Output) return Output.Any(l => l.Contains(text)); }
@@ -125,6 +129,7 @@ public class OnlineTests
         Assert.Equal(0, Debug.ErrorCount);
         Engine.Run(3);
         Assert.False(NetworkServer.active);
+        Environment.SetEnvironmentVariable("NETWORK_PORT", null);
         File.Delete(prefs);
     }
 

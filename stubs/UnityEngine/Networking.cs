@@ -91,7 +91,6 @@ namespace UnityEngine.Networking
 
         public NetworkReader(byte[] buffer) { this.buffer = buffer; }
         public int Position => position;
-        public int Length => buffer.Length;
 
         public byte ReadByte()
         {
@@ -137,7 +136,6 @@ namespace UnityEngine.Networking
     {
         public int connectionId;
         public bool isReady;
-        public GameObject playerObject;
         internal Socket socket;
         readonly List<byte> inbox = new List<byte>();
 
@@ -148,7 +146,6 @@ namespace UnityEngine.Networking
             if (socket != null) socket.NoDelay = true;
         }
 
-        public bool isConnected => socket == null || socket.Connected;
         public string address => socket == null ? "localClient" : socket.RemoteEndPoint?.ToString();
 
         public bool Send(byte[] message)
@@ -199,15 +196,13 @@ namespace UnityEngine.Networking
 
         public NetworkInstanceId netId { get; internal set; }
         public bool isServer { get; internal set; }
-        public bool isClient { get; internal set; }
         public bool isLocalPlayer { get; internal set; }
         public bool hasAuthority { get; internal set; }
         /// The owning client's connection, on the server.
         public NetworkConnection connectionToClient { get; internal set; }
-        public NetworkConnection clientAuthorityOwner => connectionToClient;
         internal NetworkBehaviour[] Behaviours => GetComponents<NetworkBehaviour>();
 
-        internal void Clear() { netId = default; isServer = isClient = isLocalPlayer = hasAuthority = false; connectionToClient = null; }
+        internal void Clear() { netId = default; isServer = isLocalPlayer = hasAuthority = false; connectionToClient = null; }
     }
 
     public class NetworkBehaviour : MonoBehaviour
@@ -219,10 +214,8 @@ namespace UnityEngine.Networking
 
         NetworkIdentity Identity => GetComponent<NetworkIdentity>();
         public bool isServer => Identity != null && Identity.isServer;
-        public bool isClient => Identity != null && Identity.isClient;
         public bool isLocalPlayer => Identity != null && Identity.isLocalPlayer;
         public bool hasAuthority => Identity != null && Identity.hasAuthority;
-        public NetworkInstanceId netId => Identity != null ? Identity.netId : default;
         public NetworkConnection connectionToClient => Identity?.connectionToClient;
         public uint syncVarDirtyBits => dirtyBits;
 
@@ -315,8 +308,6 @@ namespace UnityEngine.Networking
         public static bool active { get; private set; }
         /// While set, the server takes no further connections and refuses them.
         public static bool dontListen;
-        public static int maxConnections = 4;
-        public static Dictionary<NetworkInstanceId, NetworkIdentity> objects => NetworkLoop.objects.ToDictionary(p => new NetworkInstanceId(p.Key), p => p.Value);
 
         internal static bool Listen(string address, int port)
         {
@@ -357,7 +348,6 @@ namespace UnityEngine.Networking
             foreach (NetworkConnection c in connections) if (c.isReady) c.Send(message);
         }
 
-        public static void Spawn(GameObject obj) => SpawnObject(obj, null);
         public static bool SpawnWithClientAuthority(GameObject obj, NetworkConnection conn) => conn != null && SpawnObject(obj, conn);
         public static bool SpawnWithClientAuthority(GameObject obj, GameObject player) => SpawnWithClientAuthority(obj, player?.GetComponent<NetworkIdentity>()?.connectionToClient);
 
@@ -366,12 +356,11 @@ namespace UnityEngine.Networking
             NetworkIdentity id = player.GetComponent<NetworkIdentity>();
             if (id == null) { Debug.LogError("AddPlayer: playerGameObject has no NetworkIdentity."); return false; }
             id.isPlayer = true;
-            conn.playerObject = player;
             return SpawnObject(player, conn);
         }
 
         /// Spawns the objects of the loaded scene that carry a NetworkIdentity.
-        public static void SpawnObjects()
+        internal static void SpawnObjects()
         {
             foreach (NetworkIdentity id in Engine.Scripts<NetworkIdentity>().ToList())
                 if (id.netId.IsEmpty() && id.assetId == "") SpawnObject(id.gameObject, null);
@@ -384,7 +373,6 @@ namespace UnityEngine.Networking
             if (id == null) { Debug.LogError("SpawnObject " + obj + " has no NetworkIdentity. Please add a NetworkIdentity to " + obj); return false; }
             id.netId = new NetworkInstanceId(nextNetId++);
             id.isServer = true;
-            id.isClient = NetworkClient.active;
             id.connectionToClient = owner;
             id.hasAuthority = owner == null || owner == localConnection;
             id.isLocalPlayer = id.isPlayer && owner == localConnection;
@@ -436,7 +424,7 @@ namespace UnityEngine.Networking
         static void Accept(Socket socket)
         {
             var conn = new NetworkConnection(socket, nextConnectionId++);
-            if (dontListen || connections.Count >= maxConnections)
+            if (dontListen)
             {
                 var refused = new NetworkWriter();
                 refused.StartMessage(MsgType.Refused);
@@ -503,7 +491,6 @@ namespace UnityEngine.Networking
     public static class ClientScene
     {
         public static bool ready { get; internal set; }
-        public static Dictionary<NetworkInstanceId, NetworkIdentity> objects => NetworkServer.objects;
         public static void RegisterPrefab(GameObject prefab)
         {
             NetworkIdentity id = prefab?.GetComponent<NetworkIdentity>();
@@ -518,7 +505,6 @@ namespace UnityEngine.Networking
         internal static NetworkClient current;
         public static bool active { get; internal set; }
         public NetworkConnection connection { get; private set; }
-        public bool isConnected => connection != null;
         TcpClient tcp;
         Task connecting;
         string target;
@@ -635,7 +621,6 @@ namespace UnityEngine.Networking
                     id = Object.Instantiate(prefab, position, rotation).GetComponent<NetworkIdentity>();
                 if (id == null) return;
                 id.netId = netId;
-                id.isClient = true;
                 id.isPlayer = id.isLocalPlayer = localPlayer;
                 id.hasAuthority = authority;
                 NetworkLoop.objects[netId.Value] = id;
@@ -650,11 +635,9 @@ namespace UnityEngine.Networking
         public static NetworkManager singleton;
         public string networkAddress = "localhost";
         public int networkPort = 7777;
-        public int maxConnections = 4;
         public GameObject playerPrefab;
         public List<GameObject> spawnPrefabs = new List<GameObject>();
         public NetworkClient client;
-        public bool isNetworkActive;
 
         void Awake() => singleton = this;
 
@@ -669,10 +652,8 @@ namespace UnityEngine.Networking
         {
             Shutdown();
             Register();
-            NetworkServer.maxConnections = maxConnections;
             if (!NetworkServer.Listen(networkAddress, networkPort)) return null;
             client = NetworkClient.ConnectLocal();
-            isNetworkActive = true;
             Debug.Log("Hosting on " + networkAddress + ":" + networkPort);
             NetworkServer.SpawnObjects();
             OnServerConnect(NetworkServer.localConnection);
@@ -684,7 +665,6 @@ namespace UnityEngine.Networking
             Shutdown();
             Register();
             client = NetworkClient.Connect(networkAddress, networkPort);
-            isNetworkActive = client != null;
             if (client != null) Debug.Log("Joining " + networkAddress + ":" + networkPort);
             return client;
         }
@@ -709,7 +689,6 @@ namespace UnityEngine.Networking
             NetworkClient.current?.Shutdown();
             client = null;
             NetworkServer.Shutdown();
-            isNetworkActive = false;
         }
 
         /// The server loads the scene and every client follows.
@@ -722,11 +701,6 @@ namespace UnityEngine.Networking
             w.FinishMessage();
             NetworkServer.SendToAll(w.ToArray());
             Application.LoadLevel(sceneIndex);
-        }
-
-        void OnLevelWasLoaded(int level)
-        {
-            if (NetworkServer.active) NetworkServer.SpawnObjects();
         }
 
         public virtual void OnServerConnect(NetworkConnection conn) => OnServerAddPlayer(conn, 0);
