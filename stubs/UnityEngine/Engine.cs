@@ -12,7 +12,7 @@ namespace UnityEngine.Hosting
 {
     public static class Engine
     {
-        internal enum Phase { Fixed, Update, EndOfFrame }
+        internal enum Phase { Update, EndOfFrame }
 
         static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<MonoBehaviour> scripts = new List<MonoBehaviour>();
@@ -28,8 +28,6 @@ namespace UnityEngine.Hosting
         public static float FrameRate = 60f;
         /// Called after every frame; the example uses it to pace frames with the clock.
         public static Action AfterFrame;
-        /// Called once per fixed step before FixedUpdate; the networking stand-in uses it.
-        public static Action BeforeFixedStep;
         public static Action BeforeFrame;
 
         public static void RegisterScene(int buildIndex, Action build) => builders[buildIndex] = build;
@@ -40,7 +38,7 @@ namespace UnityEngine.Hosting
             foreach (GameObject go in objects.ToList()) DestroyNow(go);
             objects.Clear(); scripts.Clear(); destroys.Clear(); invokes.Clear(); builders.Clear();
             pendingLoad = null; deferredAwake = null; ActiveScene = -1; QuitRequested = false;
-            AfterFrame = null; BeforeFixedStep = null; BeforeFrame = null;
+            AfterFrame = null; BeforeFrame = null;
             Time.Reset(); Input.Reset(); Physics.Reset(); GUI.Reset();
         }
 
@@ -122,13 +120,6 @@ namespace UnityEngine.Hosting
                 if (Runs(mb) && mb.started) Messages.Send(mb, message, args);
         }
 
-        /// Sends a message to every running script, as Unity's SendMessage-style callbacks do.
-        public static void Broadcast(string message, params object[] args)
-        {
-            foreach (MonoBehaviour mb in scripts.ToList())
-                if (Runs(mb)) Messages.Send(mb, message, args);
-        }
-
         static void StartNew()
         {
             for (bool any = true; any;)
@@ -159,11 +150,9 @@ namespace UnityEngine.Hosting
             while (Time.fixedTime + Time.fixedDeltaTime <= Time.time + 1e-5f && Time.timeScale > 0)
             {
                 Time.BeginFixed();
-                BeforeFixedStep?.Invoke();
                 StartNew();
                 SendAll("FixedUpdate");
                 Physics.Step();
-                RunCoroutines(Phase.Fixed);
                 Time.EndFixed();
             }
             SendAll("Update");

@@ -92,7 +92,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public bool activeSelf => activeSelfValue;
         public bool activeInHierarchy => activeSelfValue && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public bool CompareTag(string t) => tag == t;
 
         public void SetActive(bool value)
         {
@@ -124,19 +123,9 @@ namespace UnityEngine
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public Component GetComponent(Type type) => components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
         public T[] GetComponents<T>() => components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray();
-        public T GetComponentInChildren<T>()
-        {
-            foreach (GameObject go in transform.Hierarchy())
-            {
-                object c = go.GetComponent(typeof(T));
-                if (c != null) return (T)c;
-            }
-            return default;
-        }
 
         public static GameObject Find(string name) => Engine.SceneObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.SceneObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
-        public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
     }
 
     public class Component : Object
@@ -146,10 +135,7 @@ namespace UnityEngine
         public override string name { get => gameObject.name; set => gameObject.name = value; }
         public string tag { get => gameObject.tag; set => gameObject.tag = value; }
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
-        public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
-        public bool CompareTag(string t) => gameObject.tag == t;
     }
 
     public class Behaviour : Component
@@ -177,7 +163,6 @@ namespace UnityEngine
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     /// A running coroutine: a stack of enumerators, so that a yielded IEnumerator runs nested.
     public sealed class Coroutine : YieldInstruction
@@ -201,7 +186,6 @@ namespace UnityEngine
             switch (waitingOn)
             {
                 case WaitForEndOfFrame _: return phase == Engine.Phase.EndOfFrame;
-                case WaitForFixedUpdate _: return phase == Engine.Phase.Fixed;
                 case WaitForSeconds _: return phase == Engine.Phase.Update && Time.frameCount > lastFrame && Time.time >= resumeAt;
                 case Coroutine other: return phase == Engine.Phase.Update && other.done;
                 default: return phase == Engine.Phase.Update && Time.frameCount > lastFrame;
@@ -254,12 +238,9 @@ namespace UnityEngine
             return StartCoroutine((IEnumerator)m.Invoke(this, args));
         }
 
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
         public void StopAllCoroutines() { foreach (var c in coroutines) c.done = true; }
 
         public void Invoke(string methodName, float time) => Engine.ScheduleInvoke(this, methodName, time);
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class Transform : Component, IEnumerable
@@ -296,11 +277,6 @@ namespace UnityEngine
             set => localRotationValue = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value;
         }
 
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 forward => rotation * Vector3.forward;
-        public Vector3 up => rotation * Vector3.up;
-        public Vector3 right => rotation * Vector3.right;
-
         public Transform parent { get => parentTransform; set => SetParent(value, true); }
         public Transform root => parentTransform == null ? this : parentTransform.root;
 
@@ -315,10 +291,8 @@ namespace UnityEngine
             if (worldPositionStays) { position = p; rotation = r; }
         }
 
-        public int childCount => children.Count;
         public int GetChildCount() => children.Count;
         public Transform GetChild(int index) => children[index];
-        public Transform Find(string childName) => children.FirstOrDefault(c => c.name == childName);
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
         internal IEnumerable<GameObject> Hierarchy()
@@ -332,6 +306,5 @@ namespace UnityEngine
     public class RectTransform : Transform
     {
         public Rect rect = new Rect(0, 0, 100, 100);
-        public Vector2 sizeDelta { get => rect.size; set => rect = new Rect(rect.x, rect.y, value.x, value.y); }
     }
 }

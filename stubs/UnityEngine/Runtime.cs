@@ -11,7 +11,7 @@ namespace UnityEngine
 {
     public static class Time
     {
-        static float scaledTime, fixedTimeValue, delta, unscaledDelta, realTime;
+        static float scaledTime, fixedTimeValue, delta;
         static bool inFixed;
         public static float timeScale = 1f;
         public static float fixedDeltaTime = 0.02f;
@@ -19,21 +19,17 @@ namespace UnityEngine
 
         public static float time => inFixed ? fixedTimeValue : scaledTime;
         public static float deltaTime => inFixed ? fixedDeltaTime : delta;
-        public static float unscaledDeltaTime => unscaledDelta;
         public static float fixedTime => fixedTimeValue;
-        public static float realtimeSinceStartup => realTime;
 
         internal static void Reset()
         {
-            scaledTime = fixedTimeValue = delta = unscaledDelta = realTime = 0;
+            scaledTime = fixedTimeValue = delta = 0;
             timeScale = 1; fixedDeltaTime = 0.02f; frameCount = 0; inFixed = false;
         }
 
         internal static void BeginFrame(float dt)
         {
             frameCount++;
-            unscaledDelta = dt;
-            realTime += dt;
             delta = dt * timeScale;
             scaledTime += delta;
         }
@@ -49,8 +45,6 @@ namespace UnityEngine
         static ScreenOrientation orientationValue = ScreenOrientation.LandscapeLeft;
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
-
-        public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; }
 
         /// Turning the device between landscape and portrait swaps the screen's sides.
         public static ScreenOrientation orientation
@@ -74,8 +68,6 @@ namespace UnityEngine
         public TouchPhase phase { get; set; }
     }
 
-    public enum KeyCode { None, Escape, Space, Return }
-
     public static class Input
     {
         static Touch[] current = new Touch[0];
@@ -83,9 +75,7 @@ namespace UnityEngine
         public static Vector3 mousePosition;
 
         public static Touch[] touches => current;
-        public static int touchCount => current.Length;
         public static bool GetKeyDown(string name) => keysDown.Contains(name);
-        public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key.ToString().ToLowerInvariant());
 
         /// Host: a finger held at this point (null lifts it).
         public static void SetTouch(Vector2? position)
@@ -119,7 +109,6 @@ namespace UnityEngine
         public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string defaultValue) => strings.TryGetValue(key, out string v) ? v : defaultValue;
         public static void SetString(string key, string value) { strings[key] = value; ints.Remove(key); }
-        public static bool HasKey(string key) => ints.ContainsKey(key) || strings.ContainsKey(key);
         public static void DeleteAll() { ints.Clear(); strings.Clear(); }
 
         /// Host: reads the file (a missing file means a first run) and writes to it on Save.
@@ -171,7 +160,6 @@ namespace UnityEngine
     public static class Application
     {
         public static RuntimePlatform platform => RuntimePlatform.Android;
-        public static bool isPlaying => true;
 
         public static void LoadLevel(int index) => Engine.RequestLoad(index);
         public static void Quit() => Engine.Quit();
@@ -210,6 +198,5 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         public static Scene GetActiveScene() => new Scene { buildIndex = Engine.ActiveScene };
-        public static void LoadScene(int sceneBuildIndex) => Engine.RequestLoad(sceneBuildIndex);
     }
 }
