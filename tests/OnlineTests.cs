@@ -86,8 +86,12 @@ public class OnlineTests
         Assert.True(until(), "timed out");
     }
 
-    [Fact]
-    public void TwoCopiesPlayOverLoopbackAndTheOneWhoStaysIsPaid()
+    // The other side leaving pays the one who stays only once the stake was taken at the first point;
+    // before it, nothing is paid and the one who stays leaves through the pause menu.
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void TwoCopiesPlayOverLoopbackAndTheOneWhoStaysIsPaid(bool pointScored)
     {
         int port = FreePort();
         Environment.SetEnvironmentVariable("NETWORK_PORT", port.ToString());
@@ -110,25 +114,39 @@ public class OnlineTests
         Assert.True(sc.racket.GetComponent<NetworkIdentity>().hasAuthority);
         Assert.False(sc.cpu.GetComponent<NetworkIdentity>().hasAuthority);
 
-        // The host serves with a swipe; the ball flies on the client (RpcSentAtServe) and the point
-        // lands on both sides.
-        Host.Execute("touch 960 100");
-        client.Send("wait 0.8");
-        Engine.Run(0.3f);
-        Host.Execute("swipe 960 100 960 700 0.3");
-        Host.Execute("release");
-        Together(client, () => sc.p1Score + sc.cpuScore == 1, 20);
-        Assert.Equal(coins - stake, gm.coins);
-        client.Send("wait 1", "show", "quit");
-        Together(client, () => Debug.Lines.Contains("Client left: 1"), 15);
-        Assert.True(client.Printed("[sound] hit"));
-        Assert.True(client.Printed("P1Score: \"" + sc.p1Score + "\"") && client.Printed("CpuScore: \"" + sc.cpuScore + "\""));
-
-        Engine.Run(1);
-        Assert.Equal(coins - stake + 2 * stake, gm.coins);
+        if (pointScored)
+        {
+            // The host serves with a swipe; the ball flies on the client (RpcSentAtServe) and the
+            // point lands on both sides.
+            Host.Execute("touch 960 100");
+            client.Send("wait 0.8");
+            Engine.Run(0.3f);
+            Host.Execute("swipe 960 100 960 700 0.3");
+            Host.Execute("release");
+            Together(client, () => sc.p1Score + sc.cpuScore == 1, 20);
+            Assert.Equal(coins - stake, gm.coins);
+            client.Send("wait 1", "show", "quit");
+            Together(client, () => Debug.Lines.Any(l => l.StartsWith("Client left")), 15);
+            Assert.True(client.Printed("[sound] hit"));
+            Assert.True(client.Printed("P1Score: \"" + sc.p1Score + "\"") && client.Printed("CpuScore: \"" + sc.cpuScore + "\""));
+            Engine.Run(1);
+            Assert.Equal(coins - stake + 2 * stake, gm.coins);
+        }
+        else
+        {
+            client.Send("quit");
+            Together(client, () => Debug.Lines.Any(l => l.StartsWith("Client left")), 15);
+            Engine.Run(1);
+            Assert.Equal(coins, gm.coins);
+            Host.Execute("tap PauseGame");
+            Host.Execute("tap GoesToMenu 0");
+            Host.Execute("tap GoesToMenu 1");
+        }
         Assert.Equal(0, Debug.ErrorCount);
         Engine.Run(3);
         Assert.False(NetworkServer.active);
+        Assert.Equal(pointScored ? 2 : 1, Engine.ActiveScene);
+        Assert.Equal(pointScored ? coins + stake : coins, gm.coins);
         Environment.SetEnvironmentVariable("NETWORK_PORT", null);
         File.Delete(prefs);
     }
