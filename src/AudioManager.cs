@@ -142,6 +142,7 @@ public class AudioManager : MonoBehaviour
 		if (PlayerPrefs.GetInt("SOUND") == 0)
         {
             SceneControllerOffline.instance.audience = true;
+            StartCoroutine(WaitCo());
             SOUND.Stop();
             SOUND.PlayOneShot(winP);
         }
@@ -207,6 +208,7 @@ public class AudioManager : MonoBehaviour
         if (PlayerPrefs.GetInt("SOUND") == 0)
         {
             SceneControllerOffline.instance.audience = true;
+            StartCoroutine(WaitCo());
             SOUND.Stop();
             SOUND.PlayOneShot(wave);
         }

@@ -63,8 +63,7 @@ public class Fading : MonoBehaviour
 	{
 		float fadeTime = BeginFade(1); // Fade out
 
-		// This waits fadeSpeed seconds, while a full 0-to-1 fade takes 1/fadeSpeed seconds; at 0.5
-		// that is a 2 second wait against a 2 second fade.
+		// A full 0-to-1 fade takes 1/fadeSpeed seconds; at 0.5 that is a 2 second wait.
 		yield return new WaitForSeconds(fadeTime); // Wait for fadeTime Seconds for the fade to complete
 
 		// In split screen the overlay stays opaque after fading out.
@@ -88,7 +87,7 @@ public class Fading : MonoBehaviour
 		
 		fadeDir = direction;
 
-		return (fadeSpeed);				// Return the fadeSpeed variable so it's easy to time the Application.LoadLevel() function
+		return (1 / fadeSpeed);				// Return the time a full fade takes so it's easy to time the Application.LoadLevel() function
 	}//eof BeginFade
 
 	public void FadeInMenu(){

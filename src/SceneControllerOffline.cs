@@ -514,6 +514,7 @@ public class SceneControllerOffline : MonoBehaviour
 					yield return new WaitForSeconds(2f);
 					QuitAMatch();
 				}
+				yield break;
 			}
 			// Serve changes after every two serves.
 			if (nrServe == 2)

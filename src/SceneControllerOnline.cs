@@ -16,7 +16,7 @@ public class SceneControllerOnline : MonoBehaviour {
 			}
 			// Only the host's own local controller asks for the rackets, so they are spawned once
 			// per match rather than by every client.
-			if (controller.isServer && controller.isLocalPlayer) {
+			if (controller != null && controller.isServer && controller.isLocalPlayer) {
 				controller.CallCmdSpawnRackets();
 			}
 	}

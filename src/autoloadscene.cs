@@ -6,9 +6,6 @@ public class autoloadscene : MonoBehaviour
 	public float duration;
 	public int whichScene;
 	private float timer;
-	void Awake () {
-		Application.LoadLevel (whichScene);
-	}
 	void Start(){
 		// Counts down duration seconds; zero or less loads on the first Update.
 		timer = duration;

@@ -58,9 +58,9 @@ public class mainmenucontroller : MonoBehaviour
         // Flips the stored flag between 0 and 1; an unset key reads as 0, so the first press
         // stores 1.
         PlayerPrefs.SetInt("MUSIC", 1 - PlayerPrefs.GetInt("MUSIC"));
-        // Only the switch to 1 touches the audio source here; the other direction leaves it as it
-        // is.
-        if (PlayerPrefs.GetInt("MUSIC") == 1)
+        // Only the switch to 0 (music on) touches the audio source here; the other direction leaves
+        // it as it is.
+        if (PlayerPrefs.GetInt("MUSIC") == 0)
         {
             AudioManager.instance.SFX.enabled = true;
 
@@ -350,7 +350,7 @@ public class mainmenucontroller : MonoBehaviour
         }
         adjustPointLevelImage();
         scoreTxt.text = GameManager.instance.score.ToString() + "/" + GameManager.instance.scorePerLevels[GameManager.instance.profileLevel - 1].ToString();
-        if (GameManager.instance.profileLevel >= 2)
+        if (GameManager.instance.profileLevel >= 1)
         {
             levelText.text = "Level " + GameManager.instance.profileLevel.ToString() + " " + levelNames[GameManager.instance.profileLevel - 1];
             for (int vp = 0; vp <= NumStars() - 1; vp++)
@@ -593,7 +593,7 @@ public class mainmenucontroller : MonoBehaviour
 
     void OnLevelWasLoaded()
     {
-        loadingmanager.instance.Deactive();
+        if (loadingmanager.instance != null) loadingmanager.instance.Deactive();
     }
     void Awake()
     {

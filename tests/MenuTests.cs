@@ -7,21 +7,24 @@ using Xunit;
 [Collection("engine")]
 public class MenuTests
 {
-    static string Boot(string prefs = null)
+    static string Boot(string prefs = null, float seconds = 3)
     {
         prefs ??= Path.GetTempFileName();
         Host.Paced = false;
         Debug.Echo = false;
         Debug.ClearLines();
         Host.Boot(prefs);
-        Engine.Run(3);
+        Engine.Run(seconds);
         return prefs;
     }
 
     [Fact]
     public void BootOpensTheMenuAndItsButtonsWork()
     {
-        File.Delete(Boot());
+        // The boot scene waits its two seconds before it opens the menu.
+        File.Delete(Boot(null, 1));
+        Assert.Equal(0, Engine.ActiveScene);
+        Engine.Run(2);
         var menu = mainmenucontroller.instance;
         Assert.Equal(1, Engine.ActiveScene);
         Assert.Equal("0", menu.coinsTxt.text);
@@ -66,6 +69,14 @@ public class MenuTests
         Assert.True(start > 0.8f);
         Assert.Equal(0f, GUI.Drawn.Single().alpha);
         Assert.False(GameManager.instance.fade);
+
+        // At half speed the screen takes two seconds to go dark, and only then clears again.
+        Fading.instance.fadeSpeed = 0.5f;
+        Fading.instance.Fade();
+        Engine.Run(1.9f);
+        Assert.True(GUI.Drawn.Single().alpha > 0.9f);
+        Engine.Run(2.3f);
+        Assert.Equal(0f, GUI.Drawn.Single().alpha);
     }
 
     [Fact]

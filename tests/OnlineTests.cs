@@ -24,7 +24,7 @@ public class OnlineTests
         Debug.Echo = false;
         Host.Paced = paced;
         Host.Boot(prefs);
-        Engine.Run(2);
+        Engine.Run(3);
         return prefs;
     }
 
@@ -103,7 +103,7 @@ public class OnlineTests
         Engine.Run(0.5f);
         Host.Execute("tap StartHost");
         using var client = new Copy(port);
-        client.Send("wait 2", "tap EnterAOnlineMatch", "tap LoadScene 4", "wait 0.5", "tap StartClient");
+        client.Send("wait 3", "tap EnterAOnlineMatch", "tap LoadScene 4", "wait 0.5", "tap StartClient");
         Together(client, () => Engine.ActiveScene == 2 && client.Printed("Connected to the host"), 30);
 
         Host.Execute("tap AcceptMultiplayer");
@@ -256,6 +256,30 @@ public class OnlineTests
         Assert.Equal(p1.ToString(), sc.p1Scoretxt.text);
         Assert.Equal(p2.ToString(), sc.cpuScoreTxt.text);
         Assert.Contains("[sound] " + sound, Debug.Lines);
+    }
+
+    // The point that wins the match ends it: with the rate prompt shown, no new rally starts.
+    [Fact]
+    public void TheMatchPointStartsNoNewRally()
+    {
+        SceneControllerOffline sc = OnlineMatch(1);
+        new GameObject("Lobby").AddComponent<MultiplayerManager>().gameObject.AddComponent<CustomNetworkManager>();
+        MatchTests.Until(() => sc.didPrepareNewPoint, 5);
+        sc.p1Score = 10; sc.cpuTurn = true; sc.bounced = true; sc.didPrepareNewPoint = false;
+        sc.StartCoroutine(sc.PointDoneCo());
+        Engine.Run(8);
+        Assert.True(sc.votePanel.activeSelf);
+        Assert.False(sc.didPrepareNewPoint);
+    }
+
+    // The online scene starts before the local player's controller exists without failing.
+    [Fact]
+    public void TheOnlineSceneStartsBeforeItsController()
+    {
+        OnlineMatch(1);
+        new GameObject("Online").AddComponent<SceneControllerOnline>();
+        Engine.Run(0.1f);
+        Assert.Equal(0, Debug.ErrorCount);
     }
 
     [Fact]
