@@ -110,13 +110,13 @@ public class SceneControllerOffline : MonoBehaviour
 		}
 	}
 	/// <summary>
-	/// ttt 1 leaves at once. In league or tournament this first records a loss: the CPU is given
+	/// leaveNow 1 leaves at once. In league or tournament this first records a loss: the CPU is given
 	/// 11, or the player's score plus 2 from 10-all on. For example, 10 becomes 12-10, which
 	/// AnyoneWin counts as finished.
 	/// </summary>
-	public void GoesToMenu(int ttt)
+	public void GoesToMenu(int leaveNow)
 	{
-		if (ttt == 1)
+		if (leaveNow == 1)
 		{
 			if (GameManager.instance.league)
 			{
@@ -299,8 +299,8 @@ public class SceneControllerOffline : MonoBehaviour
 	IEnumerator FindMyRacketCo()
 	{
 		yield return new WaitForSeconds(0.2f);
-		GameObject[] temp = GameObject.FindGameObjectsWithTag("racket");
-		foreach (GameObject x in temp)
+		GameObject[] rackets = GameObject.FindGameObjectsWithTag("racket");
+		foreach (GameObject x in rackets)
 		{
 			if (x.GetComponent<NetworkIdentity>().hasAuthority)
 			{
@@ -713,12 +713,12 @@ public class SceneControllerOffline : MonoBehaviour
 		if (GameManager.instance.online)
 		{
 			GameManager.instance.mark = false;
-			GameObject[] x = GameObject.FindGameObjectsWithTag("Player");
-			foreach (GameObject a in x)
+			GameObject[] players = GameObject.FindGameObjectsWithTag("Player");
+			foreach (GameObject player in players)
 			{
-				if (a.GetComponent<CommandControllerCenter>().isLocalPlayer)
+				if (player.GetComponent<CommandControllerCenter>().isLocalPlayer)
 				{
-					myPlayer = a.GetComponent<CommandControllerCenter>();
+					myPlayer = player.GetComponent<CommandControllerCenter>();
 				}
 			}
 			// Player two takes over camera2 as its main camera and spawns its racket on side 2.
@@ -857,9 +857,9 @@ public class SceneControllerOffline : MonoBehaviour
 		if (!(target.x >= -0.4f && target.x <= 0.4f && target.z >= -1))
 		{
 			camera.GetComponent<SmoothCamera>().lookAt = target;
-			if (camera.GetComponent<SmoothCamera>().lookAt.z <= -(1f))
+			if (camera.GetComponent<SmoothCamera>().lookAt.z <= -1f)
 			{
-				camera.GetComponent<SmoothCamera>().lookAt.z = (-1f);
+				camera.GetComponent<SmoothCamera>().lookAt.z = -1f;
 			}
 		}
 
@@ -1037,7 +1037,7 @@ public class SceneControllerOffline : MonoBehaviour
 	/// the racket window around the ball's x and not too far in front of it in z. With 11 or fewer
 	/// samples it always accepts, so a hit never fails for lack of input.
 	/// </summary>
-	public bool Okk1(float x)
+	public bool TouchNearBall(float x)
 	{
 		int last = points.Count - 1;
 		if (last <= 10) return true;
@@ -1048,8 +1048,7 @@ public class SceneControllerOffline : MonoBehaviour
 			Ray r = camera.ScreenPointToRay(points[i].position);
 			RaycastHit hit;
 			Physics.Raycast(r, out hit, 100.0f, 1 << 8);
-			Vector3 mouse;
-			mouse = hit.point;
+			Vector3 mouse = hit.point;
 			if (ball.transform.position.y > 0)
 			{
 				// The two ternaries add up to -|x|, so the window is mouse.x ± (0.25 + |x|). For
@@ -1069,9 +1068,9 @@ public class SceneControllerOffline : MonoBehaviour
 		return false;
 	}
 	/// <summary>
-	/// Mirror of Okk1 for player two. The z test is reversed because that side faces the other way.
+	/// Mirror of TouchNearBall for player two. The z test is reversed because that side faces the other way.
 	/// </summary>
-	public bool Okk2(float x)
+	public bool TouchNearBall2(float x)
 	{
 		int last = points2.Count - 1;
 		if (last <= 10) return true;
@@ -1080,8 +1079,7 @@ public class SceneControllerOffline : MonoBehaviour
 			Ray r = camera2.ScreenPointToRay(points2[i].position);
 			RaycastHit hit;
 			Physics.Raycast(r, out hit, 100.0f, 1 << 8);
-			Vector3 mouse;
-			mouse = hit.point;
+			Vector3 mouse = hit.point;
 			if (ball.transform.position.y > 0)
 			{
 				if (ball.transform.position.x >= mouse.x - 0.25f + (x >= 0 ? -x : 0) + (x <= 0 ? x : 0))
@@ -1217,17 +1215,17 @@ public class SceneControllerOffline : MonoBehaviour
 						// last position.
 						racket.gameObject.transform.position = hit.point;
 					}
-					float aa = racket.transform.position.x;
+					float roll = racket.transform.position.x;
 					// Tilts the racket with its x offset. For example, x = 0.5 gives 0.5/4*180 =
 					// 22.5 degrees of roll. The CPU uses 100 instead of 180 for a gentler tilt.
-					aa = (aa / 4f) * 180;
-					racket.transform.rotation = Quaternion.Euler(new Vector3(0, -180, aa));
+					roll = (roll / 4f) * 180;
+					racket.transform.rotation = Quaternion.Euler(new Vector3(0, -180, roll));
 
 					if (!GameManager.instance.splitscreen)
 					{
-						aa = cpu.transform.position.x;
-						aa = (aa / 4f) * 100;
-						cpu.transform.rotation = Quaternion.Euler(new Vector3(0, -180, aa));
+						roll = cpu.transform.position.x;
+						roll = (roll / 4f) * 100;
+						cpu.transform.rotation = Quaternion.Euler(new Vector3(0, -180, roll));
 					}
 				}
 
@@ -1245,9 +1243,9 @@ public class SceneControllerOffline : MonoBehaviour
 					{
 						cpu.gameObject.transform.position = hit.point;
 					}
-					float aa = cpu.transform.position.x;
-					aa = (aa / 4f) * 180;
-					cpu.transform.rotation = Quaternion.Euler(new Vector3(0, -180, aa));
+					float roll = cpu.transform.position.x;
+					roll = (roll / 4f) * 180;
+					cpu.transform.rotation = Quaternion.Euler(new Vector3(0, -180, roll));
 				}
 			}
 			if (!didPrepareNewPoint)
@@ -1420,7 +1418,7 @@ public class SceneControllerOffline : MonoBehaviour
 									{
 										if (ball.transform.position.z <= cpu.transform.position.z + 2f)
 										{
-											if (ball.transform.position.z >= cpu.transform.position.z && Okk2(xb))
+											if (ball.transform.position.z >= cpu.transform.position.z && TouchNearBall2(xb))
 											{
 												P2Turn();
 												serving = false;
@@ -1443,7 +1441,6 @@ public class SceneControllerOffline : MonoBehaviour
 												ball.GetComponent<MyRigidBody>().v3Average = velocity;
 
 												float distance = 0;
-												int length = PlayerPrefs.GetInt("racket");
 												int n = 70;
 												{
 													// Spin grows with the zigzag span (pixels / 70) plus
@@ -1468,11 +1465,7 @@ public class SceneControllerOffline : MonoBehaviour
 												{
 													superSpin = true;
 												}
-												else if (target.z <= -1)
-												{
-
-												}
-												StartCoroutine(Spin());
+												StartCoroutine(HideShotIndicatorsCo());
 												
 												// The sideways kick is perpendicular to the flight
 												// line in the horizontal plane, scaled by distance.
@@ -1579,7 +1572,7 @@ public class SceneControllerOffline : MonoBehaviour
 								{
 									if (ball.transform.position.z >= racket.transform.position.z - 2f)
 									{
-										if (ball.transform.position.z <= racket.transform.position.z && ball.transform.position.z >= -3 && Okk1(xb))
+										if (ball.transform.position.z <= racket.transform.position.z && ball.transform.position.z >= -3 && TouchNearBall(xb))
 										{
 											racketTurn();
 											serving = false;
@@ -1601,7 +1594,6 @@ public class SceneControllerOffline : MonoBehaviour
 											ball.GetComponent<MyRigidBody>().v3Average = velocity;
 
 											float distance = 0;
-											float length = PlayerPrefs.GetInt("racket");
 											int n = 70;
 											{
 												if (points.Count > 1) distance = Mathf.Abs(maxx - minx) / n;
@@ -1619,11 +1611,7 @@ public class SceneControllerOffline : MonoBehaviour
 											{
 												superSpin = true;
 											}
-											else if (target.z >=1)
-											{
-
-											}
-											StartCoroutine(Spin());
+											StartCoroutine(HideShotIndicatorsCo());
 
 											Vector3 delta2 = Vector3.Cross(target - ball.transform.position, Vector3.up).normalized * distance;
 											delta2.y = hY;
@@ -1741,9 +1729,9 @@ public class SceneControllerOffline : MonoBehaviour
 							{
 								racket.gameObject.transform.position = hit.point;
 							}
-							float aa = racket.transform.position.x;
-							aa = (aa / 4f) * 180;
-							racket.transform.rotation = Quaternion.Euler(new Vector3(0, -180, aa));
+							float roll = racket.transform.position.x;
+							roll = (roll / 4f) * 180;
+							racket.transform.rotation = Quaternion.Euler(new Vector3(0, -180, roll));
 						}
 					}
 					if (bounced)
@@ -1896,15 +1884,15 @@ public class SceneControllerOffline : MonoBehaviour
 				{
 					racket.gameObject.transform.position = hit.point;
 				}
-				float aa = racket.transform.position.x;
-				aa = (aa / 4f) * 180;
-				racket.transform.rotation = Quaternion.Euler(new Vector3(0, -180, aa));
+				float roll = racket.transform.position.x;
+				roll = (roll / 4f) * 180;
+				racket.transform.rotation = Quaternion.Euler(new Vector3(0, -180, roll));
 
 				if (!GameManager.instance.splitscreen)
 				{
-					aa = cpu.transform.position.x;
-					aa = (aa / 4f) * 100;
-					cpu.transform.rotation = Quaternion.Euler(new Vector3(0, -180, aa));
+					roll = cpu.transform.position.x;
+					roll = (roll / 4f) * 100;
+					cpu.transform.rotation = Quaternion.Euler(new Vector3(0, -180, roll));
 				}
 			}
 
@@ -1924,9 +1912,9 @@ public class SceneControllerOffline : MonoBehaviour
 					{
 						cpu.gameObject.transform.position = hit.point;
 					}
-					float aa = cpu.transform.position.x;
-					aa = (aa / 4f) * 180;
-					cpu.transform.rotation = Quaternion.Euler(new Vector3(0, -180, aa));
+					float roll = cpu.transform.position.x;
+					roll = (roll / 4f) * 180;
+					cpu.transform.rotation = Quaternion.Euler(new Vector3(0, -180, roll));
 				}
 			}
 		}
@@ -2205,9 +2193,6 @@ public class SceneControllerOffline : MonoBehaviour
 											ball.GetComponent<MyRigidBody>().spin = spin;
 											ball.GetComponent<MyRigidBody>().stop = false;
 											ball.GetComponent<MyRigidBody>().v3Average = velocity;
-											if (ani1)
-											{
-											}
 
 											Vector3 delta2 = Vector3.Cross(target - ball.transform.position, Vector3.up).normalized * Random.Range(0, 8);
 											delta2.y = hY;
@@ -2244,7 +2229,7 @@ public class SceneControllerOffline : MonoBehaviour
 													ball.GetComponent<MyRigidBody>().v3Average -= delta2;
 												}
 											}
-											p2Move = false; if (instance.cpuTurn)
+											p2Move = false; if (cpuTurn)
 											{
 												if (target.x < ball.transform.position.x)
 												{
@@ -2323,7 +2308,7 @@ public class SceneControllerOffline : MonoBehaviour
 								{
 									if (ball.transform.position.z <= cpu.transform.position.z + 2f)
 									{
-										if (ball.transform.position.z >= cpu.transform.position.z && Okk2(xb))
+										if (ball.transform.position.z >= cpu.transform.position.z && TouchNearBall2(xb))
 										{
 											P2Turn();
 											serving = false;
@@ -2354,7 +2339,6 @@ public class SceneControllerOffline : MonoBehaviour
 											ball.GetComponent<MyRigidBody>().v3Average = velocity;
 
 											float distance = 0;
-											int length = PlayerPrefs.GetInt("racket");
 											int n = 70;
 											{
 												if (points2.Count > 1) distance = Mathf.Abs(maxx - minx) / n;
@@ -2374,11 +2358,7 @@ public class SceneControllerOffline : MonoBehaviour
 											{
 												superSpin = true;
 											}
-											else if (target.z <= -1)
-											{
-
-											}
-											StartCoroutine(Spin1());
+											StartCoroutine(HideShotIndicators2Co());
 											Vector3 delta2 = Vector3.Cross(target - ball.transform.position, Vector3.up).normalized * distance;
 
 											delta2.y = hY;
@@ -2484,7 +2464,7 @@ public class SceneControllerOffline : MonoBehaviour
 							{
 								if (ball.transform.position.z >= racket.transform.position.z - 2f)
 								{
-									if (ball.transform.position.z <= racket.transform.position.z && ball.transform.position.z >= -3 && Okk1(xb))
+									if (ball.transform.position.z <= racket.transform.position.z && ball.transform.position.z >= -3 && TouchNearBall(xb))
 									{
 										racketTurn();
 										serving = false;
@@ -2515,7 +2495,6 @@ public class SceneControllerOffline : MonoBehaviour
 										ball.GetComponent<MyRigidBody>().v3Average = velocity;
 
 										float distance = 0;
-										float length = PlayerPrefs.GetInt("racket");
 										int n = 70;
 										{
 											if (points.Count > 1) distance = Mathf.Abs(maxx - minx) / n;
@@ -2533,11 +2512,7 @@ public class SceneControllerOffline : MonoBehaviour
 										{
 											superSpin = true;
 										}
-										else if (target.z >= 1)
-										{
-
-										}
-										StartCoroutine(Spin());
+										StartCoroutine(HideShotIndicatorsCo());
 
 										Vector3 delta2 = Vector3.Cross(target - ball.transform.position, Vector3.up).normalized * distance;
 
@@ -2614,7 +2589,7 @@ public class SceneControllerOffline : MonoBehaviour
 										// (vAdded), in the same form as the height estimate. This
 										// divides by vAdded.x and vAdded.z, so either must be
 										// non-zero.
-										if ((((Vector3)delta2 - new Vector3(0, hY)).magnitude > 0.1f) && spin)
+										if (((delta2 - new Vector3(0, hY)).magnitude > 0.1f) && spin)
 										{
 											float d1 = (ball.GetComponent<MyRigidBody>().vAdded.x);
 											float d2 = (ball.GetComponent<MyRigidBody>().vAdded.z);
@@ -2645,10 +2620,6 @@ public class SceneControllerOffline : MonoBehaviour
 												moveZ = target.z + fallingZ * timeA - timeA * timeA / 2 * d2;
 											}
 											cpuDestination = new Vector3(moveX, heightHit, moveZ);
-										}
-										else
-										{
-											cpuDestination = cpuDestination;
 										}
 										{
 											if (cpuDestination.x < target.x)
@@ -2697,7 +2668,7 @@ public class SceneControllerOffline : MonoBehaviour
 	/// <summary>
 	/// Hides the swipe indicators one frame after a hit.
 	/// </summary>
-	IEnumerator Spin()
+	IEnumerator HideShotIndicatorsCo()
 	{
 		yield return new WaitForSeconds(0);
 		distanceTxt.gameObject.SetActive(false);
@@ -2706,7 +2677,7 @@ public class SceneControllerOffline : MonoBehaviour
 		super.gameObject.SetActive(false);
 	}
 
-	IEnumerator Spin1()
+	IEnumerator HideShotIndicators2Co()
 	{
 		yield return new WaitForSeconds(0);
 		distanceTxt.gameObject.SetActive(false);
@@ -2740,7 +2711,6 @@ public class SceneControllerOffline : MonoBehaviour
 
 		// Random.Range with int arguments excludes the upper bound, so this gives 0, 1 or 2.
 		float distance = Random.Range(0, 3);
-		float length = PlayerPrefs.GetInt("racket");
 		int n = 10;
 		{
 			if (points.Count > 1) distance = Mathf.Abs(arrowPoint.x - rootPoint.x) / n;
@@ -2810,17 +2780,17 @@ public class SceneControllerOffline : MonoBehaviour
 			curve1 = false;
 			// For a wide smash from a near-vertical stroke (75 to 130 degrees from right), x is
 			// pulled back to the table edge at ±0.72.
-			if (target.x < -(0.72f - 0) || target.x > (0.72f - 0))
+			if (target.x < -0.72f || target.x > 0.72f)
 			{
 				if ((Vector2.Angle(arrowPoint - rootPoint, Vector2.right) >= 75 && Vector2.Angle(arrowPoint - rootPoint, Vector2.right) <= 130))
 				{
-					if (target.x >= (0.72f - 0))
+					if (target.x >= 0.72f)
 					{
-						target.x = 0.72f - 0;
+						target.x = 0.72f;
 					}
-					if (target.x <= -(0.72f - 0))
+					if (target.x <= -0.72f)
 					{
-						target.x = -(0.72f - 0);
+						target.x = -0.72f;
 					}
 				}
 			}
@@ -2904,17 +2874,17 @@ public class SceneControllerOffline : MonoBehaviour
 			timeTravel = 0.35f;
 			timeTravel -= (Mathf.Min(PlayerPrefs.GetInt("racket") + 1, 12)) / 12.0f * 0.1f;
 			curve2 = false;
-			if (target.x < -(0.72f - 0) || target.x > (0.72f - 0))
+			if (target.x < -0.72f || target.x > 0.72f)
 			{
 				if ((Vector2.Angle(arrowPoint - rootPoint, Vector2.left) >= 75f && Vector2.Angle(arrowPoint - rootPoint, Vector2.left) <= 130f))
 				{
-					if (target.x >= (0.72f - 0))
+					if (target.x >= 0.72f)
 					{
-						target.x = 0.72f - 0;
+						target.x = 0.72f;
 					}
-					if (target.x <= -(0.72f - 0))
+					if (target.x <= -0.72f)
 					{
-						target.x = -(0.72f - 0);
+						target.x = -0.72f;
 					}
 				}
 			}
@@ -2966,10 +2936,6 @@ public class SceneControllerOffline : MonoBehaviour
 	/// </summary>
 	private void CpuTurn()
 	{
-		if (superSpin)
-		{
-
-		}
 		timeTravel = Random.Range(tMin, tMax);
 		if (target.z >= 0.73f)
 		{
@@ -3068,14 +3034,14 @@ public class SceneControllerOffline : MonoBehaviour
 	/// threshold zero or negative, so it always passes. Indices run backward in time, so a &gt; b
 	/// &gt; c.
 	/// </summary>
-	public bool Ok1(int a, int b, int c)
+	public bool LegsBulge(int a, int b, int c)
 	{
 		bool resultA = false, resultC = false;
 		if (Distance(points[b + (a - b + 1) / 2].position, points[b].position, points[a].position) > 30f - PlayerPrefs.GetInt("racket") * 2) resultA = true;
 		if (Distance(points[c + (b - c + 1) / 2].position, points[b].position, points[c].position) > 30f - PlayerPrefs.GetInt("racket") * 2) resultC = true;
 		return (resultA && resultC);
 	}
-	public bool Ok2(int a, int b, int c)
+	public bool LegsBulge2(int a, int b, int c)
 	{
 		bool resultA = false, resultC = false;
 		if (Distance(points2[b + (a - b + 1) / 2].position, points2[b].position, points2[a].position) > 30f - PlayerPrefs.GetInt("racket") * 2) resultA = true;
@@ -3086,7 +3052,7 @@ public class SceneControllerOffline : MonoBehaviour
 	/// Reads a zigzag ("curve") from the swipe history by walking backward from the newest sample.
 	/// It skips the tail that stays within 10 px in x of the last point, finds the first turning
 	/// point in x (nChange1mu), then the one before that (nChange2mu). Both legs must span at least
-	/// 100 px in x and pass Ok1. On success it stores the pixel span in minx/maxx, which later
+	/// 100 px in x and pass LegsBulge. On success it stores the pixel span in minx/maxx, which later
 	/// scales spin.
 	/// </summary>
 	public bool CurveDetect()
@@ -3094,7 +3060,6 @@ public class SceneControllerOffline : MonoBehaviour
 		curve1 = false;
 		int eps = 10;
 		int equalT = points.Count;
-		int equalT2 = equalT - 1;
 		// At least four samples are needed before turning points can be looked for.
 		if (equalT <= 3) return false;
 		int nChange0x = equalT - 1;
@@ -3131,7 +3096,7 @@ public class SceneControllerOffline : MonoBehaviour
 		// Rejects turns from back-to-back samples and legs shorter than 100 px, so small jitter
 		// never counts as a curve.
 		if (nChange2mu == nChange1mu - 1 || Mathf.Abs(points[equalT - 1].position.x - points[nChange1mu].position.x) < 100 || Mathf.Abs(points[nChange2mu].position.x - points[nChange1mu].position.x) < 100) return false;
-		if (!Ok1(nChange0x, nChange1mu, nChange2mu)) return false;
+		if (!LegsBulge(nChange0x, nChange1mu, nChange2mu)) return false;
 		curve1 = true;
 		Ray r = camera.ScreenPointToRay(points[equalT - 1].position);
 		RaycastHit hit;
@@ -3166,7 +3131,6 @@ public class SceneControllerOffline : MonoBehaviour
 		curve2 = false;
 		int eps = 10;
 		int equalT = points2.Count;
-		int equalT2 = equalT - 1;
 		if (equalT <= 3) return false;
 		int nChange0x = equalT - 1;
 		for (; nChange0x >= 0; nChange0x--)
@@ -3198,7 +3162,7 @@ public class SceneControllerOffline : MonoBehaviour
 		}
 		if (nChange2mu < 0) return false;
 		if (nChange2mu == nChange1mu - 1 || Mathf.Abs(points2[equalT - 1].position.x - points2[nChange1mu].position.x) < 100 || Mathf.Abs(points2[nChange2mu].position.x - points2[nChange1mu].position.x) < 100) return false;
-		if (!Ok2(nChange0x, nChange1mu, nChange2mu)) return false;
+		if (!LegsBulge2(nChange0x, nChange1mu, nChange2mu)) return false;
 		curve2 = true;
 		Ray r = camera2.ScreenPointToRay(points2[equalT - 1].position);
 		RaycastHit hit;
@@ -3233,8 +3197,6 @@ public class SceneControllerOffline : MonoBehaviour
 		int a = points.Count;
 		if (CurveDetect()) fPS.text = "Curved detected!";
 		else fPS.text = "straight " + Time.time.ToString();
-		Vector2 direction = points[a - 1].position - points[a - 2].position;
-		direction = direction.normalized;
 		rootPoint = points[a - 2].position;
 		arrowPoint = points[a - 1].position;
 	}
@@ -3243,8 +3205,6 @@ public class SceneControllerOffline : MonoBehaviour
 		int a = points2.Count;
 		if (CurveDetect2()) fPS.text = "Curved detected!";
 		else fPS.text = "straight " + Time.time.ToString();
-		Vector2 direction = points2[a - 1].position - points2[a - 2].position;
-		direction = direction.normalized;
 		rootPoint = points2[a - 2].position;
 		arrowPoint = points2[a - 1].position;
 	}
