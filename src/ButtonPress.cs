@@ -124,19 +124,19 @@ public class ButtonPress : MonoBehaviour {
     {
         GameManager.instance.p2Country=n;
     }
-    IEnumerator load(int n)
+    IEnumerator LoadCo(int n)
     {
         yield return new WaitForSeconds(0);
-        GameObject[] tmp =GameObject.FindGameObjectsWithTag("unet");
-        foreach (GameObject target in tmp)
+        GameObject[] tagged =GameObject.FindGameObjectsWithTag("unet");
+        foreach (GameObject target in tagged)
         {
             if (target != null)
             {
                 Destroy(target);
             }
         }
-        tmp = GameObject.FindGameObjectsWithTag("Player");
-        foreach (GameObject target in tmp)
+        tagged = GameObject.FindGameObjectsWithTag("Player");
+        foreach (GameObject target in tagged)
         {
             if (target != null)
             {
@@ -148,7 +148,7 @@ public class ButtonPress : MonoBehaviour {
     public void LoadScene(int n)
     {
         loadingmanager.instance.Active();
-        StartCoroutine(load(n));
+        StartCoroutine(LoadCo(n));
     }
     public void QuitAMatch()
     {

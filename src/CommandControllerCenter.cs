@@ -95,7 +95,7 @@ public class CommandControllerCenter : NetworkBehaviour
     }
 
     [Command]
-    public void CmdSentReturn(Vector3 target, float time, Vector3 a3, int t, Vector3 pos, bool isSpin, float ggg)
+    public void CmdSentReturn(Vector3 target, float time, Vector3 kick, int t, Vector3 pos, bool isSpin, float lift)
     {
         SceneControllerOffline.instance.target = target;
         SceneControllerOffline.instance.ball.GetComponent<MyRigidBody>().g = SceneControllerOffline.instance.g;
@@ -121,20 +121,20 @@ public class CommandControllerCenter : NetworkBehaviour
 
         if (t == 1)
         {
-            SceneControllerOffline.instance.ball.GetComponent<MyRigidBody>().vAdded = (a3 / time) * 2;
+            SceneControllerOffline.instance.ball.GetComponent<MyRigidBody>().vAdded = (kick / time) * 2;
 
             if (isSpin)
-                SceneControllerOffline.instance.ball.GetComponent<MyRigidBody>().v3Average += a3;
+                SceneControllerOffline.instance.ball.GetComponent<MyRigidBody>().v3Average += kick;
         }
         else
         {
-            SceneControllerOffline.instance.ball.GetComponent<MyRigidBody>().vAdded = (-a3 / time) * 2;
+            SceneControllerOffline.instance.ball.GetComponent<MyRigidBody>().vAdded = (-kick / time) * 2;
             if (isSpin)
-                SceneControllerOffline.instance.ball.GetComponent<MyRigidBody>().v3Average -= a3;
+                SceneControllerOffline.instance.ball.GetComponent<MyRigidBody>().v3Average -= kick;
         }
 
-        SceneControllerOffline.instance.ball.GetComponent<MyRigidBody>().g = SceneControllerOffline.instance.g + ((ggg / time) * 2);
-        SceneControllerOffline.instance.ball.GetComponent<MyRigidBody>().v3Average.y += ggg;
+        SceneControllerOffline.instance.ball.GetComponent<MyRigidBody>().g = SceneControllerOffline.instance.g + ((lift / time) * 2);
+        SceneControllerOffline.instance.ball.GetComponent<MyRigidBody>().v3Average.y += lift;
 
         SceneControllerOffline.instance.cpuTurn = false;
         SceneControllerOffline.instance.bounced = false;
@@ -143,7 +143,7 @@ public class CommandControllerCenter : NetworkBehaviour
     }
 
     [ClientRpc]
-    public void RpcSentReturn(Vector3 target, float time, Vector3 a3, int t, Vector3 pos, bool isSpin, float ggg)
+    public void RpcSentReturn(Vector3 target, float time, Vector3 kick, int t, Vector3 pos, bool isSpin, float lift)
     {
         if (isServer)
             return;
@@ -171,20 +171,20 @@ public class CommandControllerCenter : NetworkBehaviour
 
         if (t == 1)
         {
-            SceneControllerOffline.instance.ball.GetComponent<MyRigidBody>().vAdded = (a3 / time) * 2;
+            SceneControllerOffline.instance.ball.GetComponent<MyRigidBody>().vAdded = (kick / time) * 2;
 
             if (isSpin)
-                SceneControllerOffline.instance.ball.GetComponent<MyRigidBody>().v3Average += a3;
+                SceneControllerOffline.instance.ball.GetComponent<MyRigidBody>().v3Average += kick;
         }
         else
         {
-            SceneControllerOffline.instance.ball.GetComponent<MyRigidBody>().vAdded = (-a3 / time) * 2;
+            SceneControllerOffline.instance.ball.GetComponent<MyRigidBody>().vAdded = (-kick / time) * 2;
             if (isSpin)
-                SceneControllerOffline.instance.ball.GetComponent<MyRigidBody>().v3Average -= a3;
+                SceneControllerOffline.instance.ball.GetComponent<MyRigidBody>().v3Average -= kick;
         }
 
-        SceneControllerOffline.instance.ball.GetComponent<MyRigidBody>().g = SceneControllerOffline.instance.g + ((ggg / time) * 2);
-        SceneControllerOffline.instance.ball.GetComponent<MyRigidBody>().v3Average.y += ggg;
+        SceneControllerOffline.instance.ball.GetComponent<MyRigidBody>().g = SceneControllerOffline.instance.g + ((lift / time) * 2);
+        SceneControllerOffline.instance.ball.GetComponent<MyRigidBody>().v3Average.y += lift;
 
         SceneControllerOffline.instance.cpuTurn = true;
         SceneControllerOffline.instance.bounced = false;
@@ -444,7 +444,7 @@ public class CommandControllerCenter : NetworkBehaviour
         SendCommandInternal(networkWriter, 0, "CmdSentAtServe");
     }
 
-    public void CallCmdSentReturn(Vector3 target, float time, Vector3 a3, int t, Vector3 pos, bool isSpin, float ggg)
+    public void CallCmdSentReturn(Vector3 target, float time, Vector3 kick, int t, Vector3 pos, bool isSpin, float lift)
     {
         if (!NetworkClient.active)
         {
@@ -454,7 +454,7 @@ public class CommandControllerCenter : NetworkBehaviour
 
         if (isServer)
         {
-            CmdSentReturn(target, time, a3, t, pos, isSpin, ggg);
+            CmdSentReturn(target, time, kick, t, pos, isSpin, lift);
             return;
         }
 
@@ -465,11 +465,11 @@ public class CommandControllerCenter : NetworkBehaviour
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(target);
         networkWriter.Write(time);
-        networkWriter.Write(a3);
+        networkWriter.Write(kick);
         networkWriter.WritePackedUInt32((uint)t);
         networkWriter.Write(pos);
         networkWriter.Write(isSpin);
-        networkWriter.Write(ggg);
+        networkWriter.Write(lift);
         SendCommandInternal(networkWriter, 0, "CmdSentReturn");
     }
 
@@ -609,7 +609,7 @@ public class CommandControllerCenter : NetworkBehaviour
         SendRPCInternal(networkWriter, 0, "RpcSentAtServe");
     }
 
-    public void CallRpcSentReturn(Vector3 target, float time, Vector3 a3, int t, Vector3 pos, bool isSpin, float ggg)
+    public void CallRpcSentReturn(Vector3 target, float time, Vector3 kick, int t, Vector3 pos, bool isSpin, float lift)
     {
         if (!NetworkServer.active)
         {
@@ -624,11 +624,11 @@ public class CommandControllerCenter : NetworkBehaviour
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(target);
         networkWriter.Write(time);
-        networkWriter.Write(a3);
+        networkWriter.Write(kick);
         networkWriter.WritePackedUInt32((uint)t);
         networkWriter.Write(pos);
         networkWriter.Write(isSpin);
-        networkWriter.Write(ggg);
+        networkWriter.Write(lift);
         SendRPCInternal(networkWriter, 0, "RpcSentReturn");
     }
 
@@ -673,8 +673,7 @@ public class CommandControllerCenter : NetworkBehaviour
 
     public override bool OnSerialize(NetworkWriter writer, bool forceAll)
     {
-        bool result = default(bool);
-        return result;
+        return false;
     }
 
     public override void OnDeserialize(NetworkReader reader, bool initialState)

@@ -110,47 +110,47 @@ public class GameManager : MonoBehaviour {
 
 
 	/// <summary>
-	/// kt 0 to 11 map to fixed prices and any other value costs 25; the result is long because
+	/// kind 0 to 11 map to fixed prices and any other value costs 25; the result is long because
 	/// 25000000000 does not fit an int.
 	/// </summary>
-	public long amount(int kt){
+	public long amount(int kind){
 
 		long cost = 25;
 		
-		if (kt == 0) {
+		if (kind == 0) {
 			cost = 100;}
 				
-		if (kt == 1) {
+		if (kind == 1) {
 			cost = 250;}
 		
-		if (kt == 2) {
+		if (kind == 2) {
 			cost = 2500;}
 		
-		if (kt == 3) {
+		if (kind == 3) {
 			cost = 10000;}
 		
-		if (kt == 4) {
+		if (kind == 4) {
 			cost = 25000;}
 		
-		if (kt == 5) {
+		if (kind == 5) {
 			cost = 100000;}
 		
-		if (kt == 6) {
+		if (kind == 6) {
 			cost = 250000;}
 		
-		if (kt == 7) {
+		if (kind == 7) {
 			cost = 2500000;}
 		
-		if (kt == 8) {
+		if (kind == 8) {
 			cost = 25000000;}
 		
-		if (kt == 9) {
+		if (kind == 9) {
 			cost = 100000000;}
 		
-		if (kt == 10) {
+		if (kind == 10) {
 			cost = 500000000;}
 		
-		if (kt == 11) {
+		if (kind == 11) {
 			cost = 25000000000;}
 
 
@@ -236,8 +236,8 @@ public class GameManager : MonoBehaviour {
 	/// </summary>
 	public void SetLong(string key, long x)
 	{
-		byte[] temp0 = System.BitConverter.GetBytes(x);
-		PlayerPrefs.SetString(key, System.Convert.ToBase64String(temp0));
+		byte[] bytes = System.BitConverter.GetBytes(x);
+		PlayerPrefs.SetString(key, System.Convert.ToBase64String(bytes));
 	}
 	
 	/// <summary>
@@ -245,8 +245,8 @@ public class GameManager : MonoBehaviour {
 	/// </summary>
 	public long GetLong(string key)
 	{
-		byte[] temp0 = System.Convert.FromBase64String(PlayerPrefs.GetString(key));
-		return System.BitConverter.ToInt64( temp0, 0 );
+		byte[] bytes = System.Convert.FromBase64String(PlayerPrefs.GetString(key));
+		return System.BitConverter.ToInt64( bytes, 0 );
 	}
 
 
@@ -293,48 +293,48 @@ public class GameManager : MonoBehaviour {
 	}//eof format
 		
 	/// <summary>
-	/// k 0 to 10 map to fixed rewards; any other value, including negatives, gives 500000000.
+	/// kind 0 to 10 map to fixed rewards; any other value, including negatives, gives 500000000.
 	/// </summary>
-	public long Bonus(int k){//kind
+	public long Bonus(int kind){
 		
 		//return $ amount base on what the player has selected
 		
 		int amount = 0;
 		
-		if (k == 0) {
+		if (kind == 0) {
 			amount = 50;
 		}
 		
-		else if (k == 1) {
+		else if (kind == 1) {
 			
 			amount = 1000;
 			
-		} else if (k == 2) {
+		} else if (kind == 2) {
 			amount = 5000;
 		}
 			
-		else if (k == 3) {
+		else if (kind == 3) {
 			amount = 10000;
 			
-		} else if (k == 4) {
+		} else if (kind == 4) {
 			amount = 50000;
-		} else if (k == 5) {
+		} else if (kind == 5) {
 			amount = 100000;
 		}
 			
-		else if (k == 6) {
+		else if (kind == 6) {
 			amount = 500000;
 			
-		} else if (k == 7) {
+		} else if (kind == 7) {
 			amount = 1000000;
-		} else if (k == 8) {
+		} else if (kind == 8) {
 			amount = 5000000;
 		}
 		
-		else if (k == 9) {
+		else if (kind == 9) {
 			amount = 10000000;
 			
-		} else if (k == 10) {
+		} else if (kind == 10) {
 			amount = 50000000;
 		} else {
 			amount = 500000000;

@@ -50,9 +50,9 @@ public class MyRigidBody : MonoBehaviour {
 	{
 		yield return new WaitForSeconds(0.8f);
 
-		GameObject gtmp = GameObject.Find ("MainCamera");
+		GameObject mainCamera = GameObject.Find ("MainCamera");
 		
-		gtmp.GetComponent<SmoothCamera> ().lookAt = gtmp.GetComponent<SmoothCamera> ().origin;
+		mainCamera.GetComponent<SmoothCamera> ().lookAt = mainCamera.GetComponent<SmoothCamera> ().origin;
 	}
 		
 	/// <summary>

@@ -25,7 +25,7 @@ public class OnCollisionScript : MonoBehaviour
     /// <summary>
     /// Plays the floor sound at once, then waits half a second before the point is scored.
     /// </summary>
-    IEnumerator wait05() {
+    IEnumerator FloorHitCo() {
         AudioManager.instance.PLAYFLOOR();
 
         yield return new WaitForSeconds(0.5f);
@@ -53,7 +53,7 @@ public class OnCollisionScript : MonoBehaviour
             if (GameManager.instance.online == false)
             {
                 SceneControllerOffline.instance.collided = true;
-                StartCoroutine(wait05());
+                StartCoroutine(FloorHitCo());
                 return;
             }
             // Online, the host (whoIAm 1) scores only on a turn where cpuTurn is false, sending
@@ -62,7 +62,7 @@ public class OnCollisionScript : MonoBehaviour
             {
                 SceneControllerOffline.instance.myPlayer.CallRpcPointDone();
                 SceneControllerOffline.instance.collided = true;
-                StartCoroutine(wait05());
+                StartCoroutine(FloorHitCo());
             }
             // Online, this side scores only when it is not the host and cpuTurn is true, so that
             // turn's point is raised by a command instead.
@@ -70,7 +70,7 @@ public class OnCollisionScript : MonoBehaviour
             {
                 SceneControllerOffline.instance.myPlayer.CallCmdPointDone();
                 SceneControllerOffline.instance.collided = true;
-                StartCoroutine(wait05());
+                StartCoroutine(FloorHitCo());
             }
         }
     }

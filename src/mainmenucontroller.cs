@@ -116,17 +116,17 @@ public class mainmenucontroller : MonoBehaviour
         // clicked, so each panel needs a Button there.
         if (Input.GetKeyDown("escape"))
         {
-            GameObject obj = GameObject.Find("Canvas");
-            foreach (Transform vm in obj.transform)
+            GameObject canvas = GameObject.Find("Canvas");
+            foreach (Transform panel in canvas.transform)
             {
-                Debug.Log(vm.position.x);
-                if (vm.gameObject.activeInHierarchy)
+                Debug.Log(panel.position.x);
+                if (panel.gameObject.activeInHierarchy)
                 {
                     // Exact float compare; a panel counts only once it has settled at exactly 0,
                     // not while it is still sliding.
-                    if (vm.transform.localPosition.x == 0)
+                    if (panel.transform.localPosition.x == 0)
                     {
-                        vm.GetChild(0).GetComponent<Button>().onClick.Invoke();
+                        panel.GetChild(0).GetComponent<Button>().onClick.Invoke();
                     }
                 }
             }
@@ -461,18 +461,18 @@ public class mainmenucontroller : MonoBehaviour
         // and ties keep their current order.
         for (int vp = 1; vp <= 7; vp++)
         {
-            for (int xoay = vp + 1; xoay <= 8; xoay++)
+            for (int other = vp + 1; other <= 8; other++)
             {
                 int score1 = PlayerPrefs.GetInt("p" + playerID[vp] + "Score");
                 int win1 = PlayerPrefs.GetInt("p" + playerID[vp] + "Win");
-                int score2 = PlayerPrefs.GetInt("p" + playerID[xoay] + "Score");
-                int win2 = PlayerPrefs.GetInt("p" + playerID[xoay] + "Win");
+                int score2 = PlayerPrefs.GetInt("p" + playerID[other] + "Score");
+                int win2 = PlayerPrefs.GetInt("p" + playerID[other] + "Win");
 
                 if (score1 < score2)
                 {
                     int temp = playerID[vp];
-                    playerID[vp] = playerID[xoay];
-                    playerID[xoay] = temp;
+                    playerID[vp] = playerID[other];
+                    playerID[other] = temp;
                 }
             }
         }

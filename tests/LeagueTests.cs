@@ -6,7 +6,7 @@ using UnityEngine.Hosting;
 using UnityEngine.UI;
 using Xunit;
 
-/// League and tournament: each job from the example's menu, then the rules they rest on.
+/// League and tournament: each played from the example's menu, then the rules they rest on.
 [Collection("engine")]
 public class LeagueTests : IDisposable
 {

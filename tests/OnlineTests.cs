@@ -192,8 +192,8 @@ public class OnlineTests
             mine = Engine.Scripts<CommandControllerCenter>().FirstOrDefault(c => c.isLocalPlayer);
         }
 
-        Vector3 target = new Vector3(0.2f, 0.8f, -1.1f), a3 = new Vector3(0.5f, 0, 0), pos = new Vector3(0.1f, 0.9f, 1.3f);
-        mine.CallCmdSentReturn(target, 0.8f, a3, 2, pos, true, 0.3f);
+        Vector3 target = new Vector3(0.2f, 0.8f, -1.1f), kick = new Vector3(0.5f, 0, 0), pos = new Vector3(0.1f, 0.9f, 1.3f);
+        mine.CallCmdSentReturn(target, 0.8f, kick, 2, pos, true, 0.3f);
         var bytes = new byte[512];
         Array.Resize(ref bytes, peer.Receive(bytes));
         manager.StopClient();
@@ -217,7 +217,7 @@ public class OnlineTests
         Assert.Equal(target, sc.target);
         Assert.Equal(pos, sc.ball.transform.position);
         Assert.True(rb.spin);
-        Assert.Equal(-a3 / 0.8f * 2, rb.vAdded);
+        Assert.Equal(-kick / 0.8f * 2, rb.vAdded);
         Assert.Equal(sc.g + 0.3f / 0.8f * 2, rb.g, 4);
         Assert.False(sc.cpuTurn);
     }
