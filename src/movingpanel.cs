@@ -6,7 +6,7 @@ using System.Collections;
 public class movingpanel : MonoBehaviour
 {
     public int startPosition;
-    private int offset;
+    private int speed;
 
     // Use this for initialization
     void Start()
@@ -16,7 +16,7 @@ public class movingpanel : MonoBehaviour
         if (startPosition == 2) gameObject.transform.position = new Vector3(Screen.width * 3 / 2f, Screen.height / 2f, 0);
         // Speed in pixels per second, scaled by frame time, e.g. 12000 at 1/60 s moves 200 px per
         // frame.
-        offset = 12000;
+        speed = 12000;
     }
 
     public void MoveToLeft()
@@ -30,11 +30,11 @@ public class movingpanel : MonoBehaviour
         {
             yield return new WaitForEndOfFrame();
             // Stops before overshooting, and the position is then set exactly to the target.
-            if (transform.position.x + offset * Time.deltaTime > Screen.width * 3 / 2f)
+            if (transform.position.x + speed * Time.deltaTime > Screen.width * 3 / 2f)
             {
                 break;
             }
-            transform.position = new Vector3(transform.position.x + offset * Time.deltaTime, Screen.height / 2f, 0);
+            transform.position = new Vector3(transform.position.x + speed * Time.deltaTime, Screen.height / 2f, 0);
         }
         gameObject.transform.position = new Vector3(Screen.width * 3 / 2f, Screen.height / 2f, 0);
     }
@@ -45,11 +45,11 @@ public class movingpanel : MonoBehaviour
             yield return new WaitForEndOfFrame();
             // This check adds the step although the move subtracts it, and it tests against -1.5
             // widths while the loop target is -0.5.
-            if (transform.position.x + offset * Time.deltaTime < Screen.width * -3 / 2f)
+            if (transform.position.x + speed * Time.deltaTime < Screen.width * -3 / 2f)
             {
                 break;
             }
-            transform.position = new Vector3(transform.position.x - offset * Time.deltaTime, Screen.height / 2f, 0);
+            transform.position = new Vector3(transform.position.x - speed * Time.deltaTime, Screen.height / 2f, 0);
         }
         gameObject.transform.position = new Vector3(Screen.width / -2f, Screen.height / 2f, 0);
     }
@@ -62,11 +62,11 @@ public class movingpanel : MonoBehaviour
             while (transform.position.x < Screen.width / 2f)
             {
                 yield return new WaitForEndOfFrame();
-                if (transform.position.x + offset * Time.deltaTime > Screen.width / 2f)
+                if (transform.position.x + speed * Time.deltaTime > Screen.width / 2f)
                 {
                     break;
                 }
-                transform.position = new Vector3(transform.position.x + offset * Time.deltaTime, Screen.height / 2f, 0);
+                transform.position = new Vector3(transform.position.x + speed * Time.deltaTime, Screen.height / 2f, 0);
             }
             gameObject.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
         }
@@ -75,11 +75,11 @@ public class movingpanel : MonoBehaviour
             while (transform.position.x > Screen.width / 2f)
             {
                 yield return new WaitForEndOfFrame();
-                if (transform.position.x + offset * Time.deltaTime < Screen.width / 2f)
+                if (transform.position.x + speed * Time.deltaTime < Screen.width / 2f)
                 {
                     break;
                 }
-                transform.position = new Vector3(transform.position.x - offset * Time.deltaTime, Screen.height / 2f, 0);
+                transform.position = new Vector3(transform.position.x - speed * Time.deltaTime, Screen.height / 2f, 0);
             }
             gameObject.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
         }
